@@ -1,0 +1,285 @@
+/*
+ * Registers the Android platform module with the editor. On load it hooks up the icon provider,
+ * Gradle cleanup on quit, SDK root changes and USB device changes, and OnUnload removes the quit,
+ * USB and root-path handlers. A USB change or SDK path change triggers device discovery. Discovery
+ * asks the deployment targets extension for connected devices, retrying behind a progress bar,
+ * then rebuilds the shared AndroidExtensionData.Proxies list. Cached proxies are reused by id, and
+ * reverse port forwarding is set up for new devices. CreateDevice later hands out only proxies
+ * from that list, and the remaining factories return new or cached extension objects.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEditor.Build;
+using UnityEditor.Compilation;
+using UnityEditor.DeploymentTargets;
+using UnityEditor.Hardware;
+using UnityEditor.Modules;
+using UnityEditorInternal;
+using UnityEngine;
+using Debug = UnityEngine.Debug;
+
+namespace UnityEditor.Android
+{
+    class TargetExtension : DefaultPlatformSupportModule
+    {
+        /// <summary>
+        /// This instance initializer can read m_PlayerPackage even though it is declared below,
+        /// because static fields are initialized before any instance exists.
+        /// </summary>
+        private string[] m_AdditionalAssemblies = {
+            Path.Combine(m_PlayerPackage, "Unity.Android.Types.dll"),
+            Path.Combine(m_PlayerPackage, "Unity.Android.Gradle.dll"),
+        };
+        private static readonly string m_PlayerPackage = BuildPipeline.GetPlaybackEngineDirectory(BuildTarget.Android, BuildOptions.None);
+
+        private AndroidPluginImporterExtension m_PluginImporterExtension;
+        private AndroidDeploymentTargetsExtension m_DeploymentTargetsExtension;
+        private const int k_MaxRetries = 6;
+        /// <summary>
+        /// Milliseconds slept before each attempt, so a scan that never settles sleeps 6 × 500 =
+        /// 3000 ms in total.
+        /// </summary>
+        private const int k_RetryDelay = 500;
+        private const string k_ScanBarTitle = "Android Extension";
+        private const string k_ScanBarContent = "Scanning for USB devices";
+        /// <summary>
+        /// SessionState lasts for the editor session, so the startup scan runs once per session
+        /// rather than on every reload.
+        /// </summary>
+        private const string k_ExtensionEditorStartupKey = "AndroidExtensionModuleStartupUsbScan";
+        /// <summary>
+        /// Each attempt advances the bar by 1/6 (about 0.167); the values shown are 0, 1/6, …, 5/6.
+        /// </summary>
+        private const float k_IterStep = 1f / k_MaxRetries;
+
+        /// <summary>
+        /// Static, so the build window extension is shared by every instance of this module.
+        /// </summary>
+        private static AndroidBuildWindowExtension s_BuildWindow;
+
+        void OnRootPathChanged(AndroidRoot root)
+        {
+            // A null device array counts as zero devices in OnUsbDevicesChanged.
+            OnUsbDevicesChanged(null);
+        }
+
+        public override string[] AssemblyReferencesForUserScripts
+        {
+            get { return m_AdditionalAssemblies; }
+        }
+        public override string[] AssemblyReferencesForEditorCsharpProject
+        {
+            get { return AssemblyReferencesForUserScripts; }
+        }
+
+        public override void OnLoad()
+        {
+            PlayerSettings.RegisterPlatformIconProvider(ref NamedBuildTarget.Android, new AndroidPlatformIconProvider());
+            EditorApplication.editorApplicationQuit += GradleWrapper.CleanupGradle;
+            AndroidSDKRoot.GetInstance().OnRootPathChanged += new Action<AndroidRoot>(OnRootPathChanged);
+            Usb.DevicesChanged += OnUsbDevicesChanged;
+            // The key defaults to true, so the first load in a session scans; the flag is cleared
+            // before scanning.
+            if (SessionState.GetBool(k_ExtensionEditorStartupKey, true))
+            {
+                SessionState.SetBool(k_ExtensionEditorStartupKey, false);
+                OnUsbDevicesChanged(null); // Initial target scan.
+            }
+        }
+
+        public override void OnUnload()
+        {
+            EditorApplication.editorApplicationQuit -= GradleWrapper.CleanupGradle;
+            Usb.DevicesChanged -= OnUsbDevicesChanged;
+            // A fresh delegate still unsubscribes the earlier handler, because delegates compare
+            // equal by target and method.
+            AndroidSDKRoot.GetInstance().OnRootPathChanged -= new Action<AndroidRoot>(OnRootPathChanged);
+        }
+
+        /// <summary>
+        /// The loop stops as soon as the target count equals the current proxy count, which still
+        /// holds the previous scan's proxies at this point. For example, with 2 cached proxies and
+        /// 3 devices plugged in, all six attempts run, and the last result is returned even if the
+        /// counts never matched.
+        /// </summary>
+        private System.Collections.Generic.List<DeploymentTargetIdAndStatus> GetTargetsWithRetries(IDeploymentTargetsExtension ex)
+        {
+            float curProgress = 0;
+            var ctx = ex.GetMainThreadContext(true);
+            System.Collections.Generic.List<DeploymentTargetIdAndStatus> targets = null;
+            var sw = Stopwatch.StartNew();
+
+            // Android Debug Bridge is flaky. Multiple scan attempts might be needed.
+            for (var i = k_MaxRetries; i > 0; i--)
+            {
+                EditorUtility.DisplayProgressBar(k_ScanBarTitle, k_ScanBarContent, curProgress);
+                curProgress += k_IterStep;
+                // Wait, adb devices command is expensive
+                Thread.Sleep(k_RetryDelay);
+                targets = ex.GetKnownTargets(ctx);
+                if (targets.Count == AndroidExtensionData.Proxies.Count)
+                    break;
+            }
+
+            EditorUtility.ClearProgressBar();
+            sw.Stop();
+            Console.WriteLine($"Android Extension - Scanning For ADB Devices {sw.ElapsedMilliseconds} ms");
+            return targets;
+        }
+
+        public void OnUsbDevicesChanged(UsbDevice[] usbDevices)
+        {
+            IDeploymentTargetsExtension ex = CreateDeploymentTargetsExtension();
+            var ctx = (AndroidDeploymentTargetsExtension.AndroidDeploymentTargetsMainThreadContext)ex.GetMainThreadContext(true);
+            if (ctx == null) // ADB not available.
+            {
+                // Clearing the proxies and publishing an empty device list removes stale devices
+                // when ADB cannot be reached.
+                AndroidExtensionData.Proxies.Clear();
+                DevDeviceList.Update(TargetName, new DevDevice[] { });
+                return;
+            }
+
+            // This event is fired a bunch of times at startup and when it does, only the number of devices is passed in the usbDevices array.
+            // We can check that count before rescanning EditorDevices (a very costly operation) to ensure this is even worth doing.
+            var deviceCount = usbDevices == null ? 0 : usbDevices.Length;
+            // The costly scan is skipped whenever ShouldRefresh returns false for this device
+            // count.
+            if(!AndroidExtensionData.ShouldRefresh(deviceCount))
+                return;
+            
+            var targets = GetTargetsWithRetries(ex);
+            // Snapshotting before clearing lets proxies of devices that are still present be kept;
+            // proxies of devices that have gone are dropped.
+            var cachedProxies = AndroidExtensionData.Proxies.ToArray();
+            AndroidExtensionData.Proxies.Clear();
+            var devices = new System.Collections.Generic.List<DevDevice>();
+            foreach (var x in targets)
+            {
+                var adb = new AndroidDeviceInfo(ctx.ADB, x.id.id);
+                var brand = AndroidDeviceInfoHelper.GetBrandDisplayName(adb);
+                var model = AndroidDeviceInfoHelper.GetModelDisplayName(adb);
+                // For example, this produces "AndroidPlayer(Brand_Model@ADB:serial)" from the
+                // display names and the ADB device id.
+                var connectionString = "AndroidPlayer(" + brand + "_" + model + "@ADB:" + adb.Device.Id + ")";
+
+                var device = new DevDevice(
+                        x.id.id,
+                        connectionString,
+                        TargetName, TargetName,
+                        DevDeviceState.Connected,
+                        DevDeviceFeatures.PlayerConnection);
+
+                var cached = cachedProxies.Where(p => p.Id == device.id).FirstOrDefault();
+                if(cached != null)
+                {
+                    // Add the cached proxies, they are valid.
+                    AndroidExtensionData.Proxies.Add(cached);
+                }
+                else
+                {
+                    // Port forwarding
+                    try
+                    {
+                        // With a direct connection port of 34999, the reverse mapping pairs
+                        // tcp:34998 with tcp:34999; a parse error or a failure in Reverse lands in
+                        // the catch.
+                        uint playerPort = uint.Parse(ProfilerDriver.directConnectionPort);
+                        string p_local = "tcp:" + (playerPort - 1);
+                        string p_remote = "tcp:" + playerPort;
+                        adb.Device.Reverse(p_local, p_remote);
+                        AndroidExtensionData.Proxies.Add(new AndroidDeviceProxy(device.id));
+                    }
+                    catch (Exception ex2)
+                    {
+                        Debug.LogWarningFormat("Connection to Android device failed: {0}", ex2.Message);
+                    } // We won't add the proxy, so this device will be non-responsive to this Editor.
+                }
+                // The device is listed even when forwarding failed; CreateDevice then throws for
+                // it because it has no proxy.
+                devices.Add(device);
+            }
+            DevDeviceList.Update(TargetName, devices.ToArray());
+        }
+
+        // Attempt to convert the hardware device into a specific proxy target.
+        public override IDevice CreateDevice(string deviceId)
+        {
+            // Only proxies created or kept by the last scan can be found here, matched by device
+            // id.
+            var p = AndroidExtensionData.Proxies.Find(x => x.Id == deviceId);
+            if (p != null)
+                return p;
+            throw new AndroidDeviceNotFoundException("Requested Android Device ({0}) could not be found. Are you sure it is connected?", deviceId);
+        }
+
+        public override string TargetName
+        {
+            // Needs to match platform name defined in BuildTargetPlatform.cs
+            get { return "Android"; }
+        }
+
+        public override string JamTarget
+        {
+            get { return "AndroidEditorExtensions"; }
+        }
+
+        public override IBuildPostprocessor CreateBuildPostprocessor()
+        {
+            return new AndroidBuildPostprocessor();
+        }
+
+        public override ISettingEditorExtension CreateSettingsEditorExtension()
+        {
+            return new PlayerSettingsEditorExtension();
+        }
+
+        public override IPreferenceWindowExtension CreatePreferenceWindowExtension()
+        {
+            return new AndroidPreferenceWindowExtension();
+        }
+
+        public override IScriptingImplementations CreateScriptingImplementations()
+        {
+            return new AndroidScriptingImplementations();
+        }
+
+        public override IPluginImporterExtension CreatePluginImporterExtension()
+        {
+            // Created on first request and reused for the lifetime of this module instance.
+            if (m_PluginImporterExtension == null)
+                m_PluginImporterExtension = new AndroidPluginImporterExtension();
+            return m_PluginImporterExtension;
+        }
+
+        public override IBuildWindowExtension CreateBuildWindowExtension()
+        {
+            if (s_BuildWindow == null)
+            {
+                s_BuildWindow = new AndroidBuildWindowExtension();
+            }
+
+            return s_BuildWindow;
+        }
+
+        public override IDeploymentTargetsExtension CreateDeploymentTargetsExtension()
+        {
+            if (m_DeploymentTargetsExtension == null)
+            {
+                m_DeploymentTargetsExtension = new AndroidDeploymentTargetsExtension();
+            }
+
+            return m_DeploymentTargetsExtension;
+        }
+
+        public override ITextureImportSettingsExtension CreateTextureImportSettingsExtension()
+        {
+            // Created on first request and then reused from the inherited field.
+            textureSettingsExtension ??= new AndroidTextureImportSettingsExtension();
+            return textureSettingsExtension;
+        }
+    }
+}
