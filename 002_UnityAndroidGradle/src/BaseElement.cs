@@ -432,6 +432,17 @@ namespace Unity.Android.Gradle
             return Clone();
         }
 
+        /// <summary>
+        /// Called by <see cref="BaseBlock.Parse"/> for content that no default element takes. A block that can hold such
+        /// content adds it and returns the element that took it; the default takes nothing.
+        /// </summary>
+        /// <param name="content">Content to be parsed.</param>
+        /// <returns>The element that took the content, null otherwise.</returns>
+        internal virtual BaseElement SetCustomElementIfSupported(string content)
+        {
+            return null;
+        }
+
         internal static void ResetElementCounter()
         {
             // Elements created afterwards are numbered from 1 again, while existing ones keep
