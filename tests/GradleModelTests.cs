@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SecondChangeOfSameElementIsConflictUnlessModsResolve()
+        public void SecondChangeOfSameElementIsConflictWhenModsDoNotResolve()
         {
             var baseFile = new GradlePropertiesFile();
             baseFile.JvmArgs.Set("-Xmx1g");
@@ -89,7 +89,6 @@ namespace Tests
             file.Parallel.Set(true);
             file.Parallel.AddElementDependency(file.JvmArgs);
             Assert.Throws<ArgumentException>(() => file.JvmArgs.AddElementDependency(file.Parallel));
-
 
             var block = new PluginManagement();
             var inner = new IncludeList();

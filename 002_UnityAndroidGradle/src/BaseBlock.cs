@@ -148,17 +148,17 @@ namespace Unity.Android.Gradle
         public override BaseElement Remove()
         {
             base.Remove();
-            RemoveChildren();
+            ClearChildren();
             return this;
         }
 
         public override void Clear()
         {
             base.Clear();
-            RemoveChildren();
+            ClearChildren();
         }
 
-        private void RemoveChildren()
+        private void ClearChildren()
         {
             // Children stay attached, so the children of a removed block still see it as removed.
             foreach (var element in AllElements())
