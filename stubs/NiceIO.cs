@@ -1,5 +1,9 @@
-// Stand-in for the NiceIO path library (not served by any registry). So far only the namespace,
-// which files of the project import.
+/*
+ * Stand-in for the NiceIO path library, which no registry serves: only what this code calls.
+ */
 namespace NiceIO
 {
+    public class NPath
+    {
+    }
 }
