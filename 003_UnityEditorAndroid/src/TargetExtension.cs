@@ -1,11 +1,10 @@
 /*
- * Registers the Android platform module with the editor. On load it hooks up the icon provider,
- * Gradle cleanup on quit, SDK root changes and USB device changes, and OnUnload removes the quit,
- * USB and root-path handlers. A USB change or SDK path change triggers device discovery. Discovery
+ * Device discovery part of the Android platform module (load, unload and the factories are in
+ * the 009 part). A USB change or SDK path change triggers device discovery. Discovery
  * asks the deployment targets extension for connected devices, retrying behind a progress bar,
  * then rebuilds the shared AndroidExtensionData.Proxies list. Cached proxies are reused by id, and
  * reverse port forwarding is set up for new devices. CreateDevice later hands out only proxies
- * from that list, and the remaining factories return new or cached extension objects.
+ * from that list.
  */
 using System;
 using System.Diagnostics;
@@ -23,20 +22,8 @@ using Debug = UnityEngine.Debug;
 
 namespace UnityEditor.Android
 {
-    class TargetExtension : DefaultPlatformSupportModule
+    partial class TargetExtension : DefaultPlatformSupportModule
     {
-        /// <summary>
-        /// This instance initializer can read m_PlayerPackage even though it is declared below,
-        /// because static fields are initialized before any instance exists.
-        /// </summary>
-        private string[] m_AdditionalAssemblies = {
-            Path.Combine(m_PlayerPackage, "Unity.Android.Types.dll"),
-            Path.Combine(m_PlayerPackage, "Unity.Android.Gradle.dll"),
-        };
-        private static readonly string m_PlayerPackage = BuildPipeline.GetPlaybackEngineDirectory(BuildTarget.Android, BuildOptions.None);
-
-        private AndroidPluginImporterExtension m_PluginImporterExtension;
-        private AndroidDeploymentTargetsExtension m_DeploymentTargetsExtension;
         private const int k_MaxRetries = 6;
         /// <summary>
         /// Milliseconds slept before each attempt, so a scan that never settles sleeps 6 × 500 =
@@ -46,58 +33,9 @@ namespace UnityEditor.Android
         private const string k_ScanBarTitle = "Android Extension";
         private const string k_ScanBarContent = "Scanning for USB devices";
         /// <summary>
-        /// SessionState lasts for the editor session, so the startup scan runs once per session
-        /// rather than on every reload.
-        /// </summary>
-        private const string k_ExtensionEditorStartupKey = "AndroidExtensionModuleStartupUsbScan";
-        /// <summary>
         /// Each attempt advances the bar by 1/6 (about 0.167); the values shown are 0, 1/6, …, 5/6.
         /// </summary>
         private const float k_IterStep = 1f / k_MaxRetries;
-
-        /// <summary>
-        /// Static, so the build window extension is shared by every instance of this module.
-        /// </summary>
-        private static AndroidBuildWindowExtension s_BuildWindow;
-
-        void OnRootPathChanged(AndroidRoot root)
-        {
-            // A null device array counts as zero devices in OnUsbDevicesChanged.
-            OnUsbDevicesChanged(null);
-        }
-
-        public override string[] AssemblyReferencesForUserScripts
-        {
-            get { return m_AdditionalAssemblies; }
-        }
-        public override string[] AssemblyReferencesForEditorCsharpProject
-        {
-            get { return AssemblyReferencesForUserScripts; }
-        }
-
-        public override void OnLoad()
-        {
-            PlayerSettings.RegisterPlatformIconProvider(ref NamedBuildTarget.Android, new AndroidPlatformIconProvider());
-            EditorApplication.editorApplicationQuit += GradleWrapper.CleanupGradle;
-            AndroidSDKRoot.GetInstance().OnRootPathChanged += new Action<AndroidRoot>(OnRootPathChanged);
-            Usb.DevicesChanged += OnUsbDevicesChanged;
-            // The key defaults to true, so the first load in a session scans; the flag is cleared
-            // before scanning.
-            if (SessionState.GetBool(k_ExtensionEditorStartupKey, true))
-            {
-                SessionState.SetBool(k_ExtensionEditorStartupKey, false);
-                OnUsbDevicesChanged(null); // Initial target scan.
-            }
-        }
-
-        public override void OnUnload()
-        {
-            EditorApplication.editorApplicationQuit -= GradleWrapper.CleanupGradle;
-            Usb.DevicesChanged -= OnUsbDevicesChanged;
-            // A fresh delegate still unsubscribes the earlier handler, because delegates compare
-            // equal by target and method.
-            AndroidSDKRoot.GetInstance().OnRootPathChanged -= new Action<AndroidRoot>(OnRootPathChanged);
-        }
 
         /// <summary>
         /// The loop stops as soon as the target count equals the current proxy count, which still
@@ -203,83 +141,6 @@ namespace UnityEditor.Android
                 devices.Add(device);
             }
             DevDeviceList.Update(TargetName, devices.ToArray());
-        }
-
-        // Attempt to convert the hardware device into a specific proxy target.
-        public override IDevice CreateDevice(string deviceId)
-        {
-            // Only proxies created or kept by the last scan can be found here, matched by device
-            // id.
-            var p = AndroidExtensionData.Proxies.Find(x => x.Id == deviceId);
-            if (p != null)
-                return p;
-            throw new AndroidDeviceNotFoundException("Requested Android Device ({0}) could not be found. Are you sure it is connected?", deviceId);
-        }
-
-        public override string TargetName
-        {
-            // Needs to match platform name defined in BuildTargetPlatform.cs
-            get { return "Android"; }
-        }
-
-        public override string JamTarget
-        {
-            get { return "AndroidEditorExtensions"; }
-        }
-
-        public override IBuildPostprocessor CreateBuildPostprocessor()
-        {
-            return new AndroidBuildPostprocessor();
-        }
-
-        public override ISettingEditorExtension CreateSettingsEditorExtension()
-        {
-            return new PlayerSettingsEditorExtension();
-        }
-
-        public override IPreferenceWindowExtension CreatePreferenceWindowExtension()
-        {
-            return new AndroidPreferenceWindowExtension();
-        }
-
-        public override IScriptingImplementations CreateScriptingImplementations()
-        {
-            return new AndroidScriptingImplementations();
-        }
-
-        public override IPluginImporterExtension CreatePluginImporterExtension()
-        {
-            // Created on first request and reused for the lifetime of this module instance.
-            if (m_PluginImporterExtension == null)
-                m_PluginImporterExtension = new AndroidPluginImporterExtension();
-            return m_PluginImporterExtension;
-        }
-
-        public override IBuildWindowExtension CreateBuildWindowExtension()
-        {
-            if (s_BuildWindow == null)
-            {
-                s_BuildWindow = new AndroidBuildWindowExtension();
-            }
-
-            return s_BuildWindow;
-        }
-
-        public override IDeploymentTargetsExtension CreateDeploymentTargetsExtension()
-        {
-            if (m_DeploymentTargetsExtension == null)
-            {
-                m_DeploymentTargetsExtension = new AndroidDeploymentTargetsExtension();
-            }
-
-            return m_DeploymentTargetsExtension;
-        }
-
-        public override ITextureImportSettingsExtension CreateTextureImportSettingsExtension()
-        {
-            // Created on first request and then reused from the inherited field.
-            textureSettingsExtension ??= new AndroidTextureImportSettingsExtension();
-            return textureSettingsExtension;
         }
     }
 }

@@ -2,8 +2,9 @@
  * Plugs the Android platform into the editor by overriding the platform support module hooks.
  * OnLoad registers the icon provider, quit-time cleanup for Gradle and ADB, and handlers for SDK
  * root and USB changes, then builds a target scanner around the cached deployment targets
- * extension; OnUnload removes the same handlers. USB or SDK changes flow through
- * OnUsbDevicesChanged, which clears the proxy list or asks the scanner to rescan. CreateDevice
+ * extension, which rescans after each build window target fetch; OnUnload removes the same
+ * handlers. USB or SDK changes flow through OnUsbDevicesChanged in the discovery part of this
+ * class (003). CreateDevice
  * then looks up a proxy from AndroidExtensionData.Proxies by id. Most Create methods hand out one
  * lazily created extension per module, and the build window is shared through a static field.
  */
@@ -21,7 +22,7 @@ namespace UnityEditor.Android
     /// Redefine DefaultPlatformSupportModule class as we want to hook up its OnLoad()/OnUnload() functions.
     /// This allows us to register our Gradle and ADB cleanup code into cleanup of Android Module upon Editor closure.
     /// </summary>
-    internal class TargetExtension : DefaultPlatformSupportModule
+    internal partial class TargetExtension : DefaultPlatformSupportModule
     {
         private AndroidPluginImporterExtension m_PluginImporterExtension;
         private AndroidDeploymentTargetsExtension m_DeploymentTargetsExtension;
@@ -108,42 +109,6 @@ namespace UnityEditor.Android
             AndroidSDKRoot.GetInstance().OnRootPathChanged -= OnRootPathChanged;
         }
 
-
-        /// <summary>
-        /// Refreshes devices when USB changes; usbDevices may be null, which counts as zero
-        /// devices.
-        /// </summary>
-        public void OnUsbDevicesChanged(UsbDevice[] usbDevices)
-        {
-            IDeploymentTargetsExtension platformExtension = CreateDeploymentTargetsExtension();
-
-            var context = (AndroidDeploymentTargetsExtension.AndroidDeploymentTargetsMainThreadContext)platformExtension.GetMainThreadContext(true);
-            // With no main-thread context, all known proxies are dropped and an empty device list
-            // is published under TargetName, so no stale devices remain.
-            if (context == null)
-            {
-                AndroidExtensionData.Proxies.Clear();
-                DevDeviceList.Update(TargetName, new DevDevice[0]);
-                return;
-            }
-
-            int deviceCount = (usbDevices == null) ? 0 : usbDevices.Length;
-
-            // AndroidExtensionData decides from the device count whether a rescan is needed; if
-            // not, nothing changes.
-            if (!AndroidExtensionData.ShouldRefresh(deviceCount))
-                    return;
-
-            if (m_TargetScanner != null)
-            {
-                // Interactive sessions scan in the background; otherwise the scan runs
-                // synchronously, so the results exist when the call returns.
-                if (Application.isHumanControllingUs)
-                    m_TargetScanner.ScanAsync();
-                else
-                    m_TargetScanner.ScanSync();
-            }
-        }
 
         /// <summary>
         /// Create the AndroidDeviceProxy that will act as the proxy for the android device (deviceId)
