@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEditor.Build;
-using UnityEditor.Compilation;
 using UnityEditor.DeploymentTargets;
 using UnityEditor.Hardware;
 using UnityEditor.Modules;

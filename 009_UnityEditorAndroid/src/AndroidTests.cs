@@ -8,6 +8,7 @@
 using System;
 using System.IO;
 using UnityEditor.Build;
+using Unity.Android.Types;
 using UnityEngine;
 
 namespace UnityEditor.Android
