@@ -7,6 +7,7 @@
  * Copy sources are relative to the Unity project, destinations to the Gradle project.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -37,27 +38,30 @@ namespace UnityEditor.Android
         {
             var context = modifier.Setup() ?? new AndroidProjectFilesModifierContext();
             var outputs = context.Outputs;
-            // The modifier changes these objects in place; the properties give it no way to replace them.
+            // The modifier changes the fixed files in place (their properties give it no way to replace them), so the
+            // objects read here, with their paths kept in gradleFiles, are the ones written back.
             var launcherManifest = ReadManifest(project, k_LauncherManifest);
             var unityLibraryManifest = ReadManifest(project, k_UnityLibraryManifest);
-            var launcherBuildGradle = ReadGradle<ModuleBuildGradleFile>(project, "launcher/build.gradle");
-            var unityLibraryBuildGradle = ReadGradle<ModuleBuildGradleFile>(project, "unityLibrary/build.gradle");
-            var projectLevelBuildGradle = ReadGradle<ProjectLevelBuildGradleFile>(project, "build.gradle");
-            var gradleSettings = ReadGradle<GradleSettingsFile>(project, "settings.gradle");
-            var gradleProperties = ReadGradle<GradlePropertiesFile>(project, "gradle.properties");
+            var gradleFiles = new List<(string, BaseGradleFile)>();
+            T Gradle<T>(string path) where T : BaseGradleFile, new()
+            {
+                var gradle = ReadGradle<T>(project, path);
+                gradleFiles.Add((path, gradle));
+                return gradle;
+            }
             var libraries = Path.Combine(project, "libraries");
             var files = new AndroidProjectFiles
             {
                 LauncherManifest = launcherManifest,
                 UnityLibraryManifest = unityLibraryManifest,
-                LauncherBuildGradle = launcherBuildGradle,
-                UnityLibraryBuildGradle = unityLibraryBuildGradle,
-                ProjectLevelBuildGradle = projectLevelBuildGradle,
-                GradleSettings = gradleSettings,
-                GradleProperties = gradleProperties,
+                LauncherBuildGradle = Gradle<ModuleBuildGradleFile>("launcher/build.gradle"),
+                UnityLibraryBuildGradle = Gradle<ModuleBuildGradleFile>("unityLibrary/build.gradle"),
+                ProjectLevelBuildGradle = Gradle<ProjectLevelBuildGradleFile>("build.gradle"),
+                GradleSettings = Gradle<GradleSettingsFile>("settings.gradle"),
+                GradleProperties = Gradle<GradlePropertiesFile>("gradle.properties"),
                 AdditionalLibrariesBuildGradleFiles = (Directory.Exists(libraries) ? Directory.GetDirectories(libraries) : new string[0])
                     .Select(d => "libraries/" + Path.GetFileName(d) + "/build.gradle").Where(p => File.Exists(Path.Combine(project, p)))
-                    .ToDictionary(p => p, p => ReadGradle<ModuleBuildGradleFile>(project, p))
+                    .ToDictionary(p => p, p => Gradle<ModuleBuildGradleFile>(p))
             };
             foreach (var path in outputs.AdditionalManifests)
                 files.AdditionalManifestsDictionary[path] = ReadManifest(project, path) ?? new AndroidManifestFile();
@@ -76,15 +80,11 @@ namespace UnityEditor.Android
             WriteManifest(project, k_UnityLibraryManifest, unityLibraryManifest);
             foreach (var manifest in files.AdditionalManifestsDictionary)
                 WriteManifest(project, manifest.Key, manifest.Value);
-            var gradleFiles = new (string, BaseGradleFile)[]
-            {
-                ("launcher/build.gradle", launcherBuildGradle), ("unityLibrary/build.gradle", unityLibraryBuildGradle),
-                ("build.gradle", projectLevelBuildGradle), ("settings.gradle", gradleSettings), ("gradle.properties", gradleProperties)
-            }.Concat(files.AdditionalLibrariesBuildGradleFiles.Select(f => (f.Key, (BaseGradleFile)f.Value)))
+            // Declared outputs may have been replaced through the Set methods, so they are taken from the dictionaries.
+            foreach (var (path, file) in gradleFiles
                 .Concat(files.AdditionalBuildGradleFilesDictionary.Select(f => (f.Key, (BaseGradleFile)f.Value)))
                 .Concat(files.AdditionalGradleSettingsDictionary.Select(f => (f.Key, (BaseGradleFile)f.Value)))
-                .Concat(files.AdditionalGradlePropertiesDictionary.Select(f => (f.Key, (BaseGradleFile)f.Value)));
-            foreach (var (path, file) in gradleFiles)
+                .Concat(files.AdditionalGradlePropertiesDictionary.Select(f => (f.Key, (BaseGradleFile)f.Value))))
                 WriteFile(project, path, file == null ? null : System.Text.Encoding.UTF8.GetBytes(file.ToString()));
             foreach (var file in files.AdditionalFilesWithContentsDictionary)
                 WriteFile(project, file.Key, file.Value);
