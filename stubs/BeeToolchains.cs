@@ -20,13 +20,13 @@ using NiceIO;
 
 namespace Bee.Toolchain.VisualStudio
 {
-    public enum DebugInformationFormat { None, Full }
-    public enum CompilerRuntimeLibrary { MultiThreadedDLL, MultiThreaded }
+    public enum DebugInformationFormat { None }
+    public enum CompilerRuntimeLibrary { MultiThreadedDLL }
     public enum ExceptionSettings { UnwindObjectDestructors }
-    public enum IteratorDebugging { Disabled, Enabled }
-    public enum IncrementalLinkingMode { DefaultReleaseOff, On, Off }
-    public enum SubSystemType { Console, Windows }
-    public enum LinkerDebugMode { TargetOnly, Full }
+    public enum IteratorDebugging { Disabled }
+    public enum IncrementalLinkingMode { DefaultReleaseOff }
+    public enum SubSystemType { Windows }
+    public enum LinkerDebugMode { TargetOnly }
 
     public class MsvcCompilerSettings : CompilerSettings
     {
@@ -140,8 +140,8 @@ namespace Bee.Toolchain.Windows
 
 namespace Bee.Toolchain.GNU
 {
-    public enum StrictOverflowOptimization { Disabled, Enabled }
-    public enum StrictAliasingOptimization { Disabled, Enabled }
+    public enum StrictOverflowOptimization { Disabled }
+    public enum StrictAliasingOptimization { Disabled }
 
     public class GccLikeCompilerSettings : CompilerSettings
     {

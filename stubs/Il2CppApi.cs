@@ -212,7 +212,7 @@ namespace Unity.IL2CPP.Api
 
         public static ConversionResult ConversionResultReadFromDisk(ConversionRequest request) => new ConversionResult
         {
-            GeneratedCpp = FilesBundle.ReadFromDisk(request.Generatedcppdir, new[] { "c", "cpp", "h" }),
+            GeneratedCpp = FilesBundle.ReadFromDisk(request.Generatedcppdir, new[] { "c", "cpp" }),
             MetadataFiles = FilesBundle.ReadFromDisk(request.DataFolder, null)
         };
     }
