@@ -477,10 +477,12 @@ namespace Bee.NativeProgramSupport
         /// <summary>
         /// Adds the action that builds this program for the configuration into the file, after the
         /// actions for the programs it links; their public defines, include folders and public
-        /// libraries carry over to it.
+        /// libraries carry over to it. A program whose file already has an action is not set up again.
         /// </summary>
         public BuiltNativeProgram SetupSpecificConfiguration(NativeProgramConfiguration config, NativeProgramFormat format, NPath path)
         {
+            if (Backend.Current.Actions.Any(a => a.Targets.Contains(path)))
+                return new BuiltNativeProgram(path);
             var defines = Defines.For(config).Concat(PublicDefines.For(config)).ToList();
             var includes = IncludeDirectories.For(config).Concat(PublicIncludeDirectories.For(config)).ToList();
             var libraries = new List<string>();
@@ -530,9 +532,8 @@ namespace Bee.NativeProgramSupport
                 arguments.AddRange(SettingsFor(config, config.ToolChain.CreateDynamicLinker()).Flags);
             arguments.AddRange(libraries);
 
-            if (!Backend.Current.Actions.Any(a => a.Targets.Contains(path)))
-                Backend.Current.AddAction($"Build {Name} ({config.CodeGen})", new[] { path }, sources.Concat(inputs).ToArray(),
-                    format.Tool, arguments.ToArray());
+            Backend.Current.AddAction($"Build {Name} ({config.CodeGen})", new[] { path }, sources.Concat(inputs).ToArray(),
+                format.Tool, arguments.ToArray());
             return new BuiltNativeProgram(path);
         }
     }
