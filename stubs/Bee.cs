@@ -476,8 +476,8 @@ namespace Bee.NativeProgramSupport
 
         /// <summary>
         /// Adds the action that builds this program for the configuration into the file, after the
-        /// actions for the programs it links; their public defines, include folders and public
-        /// libraries carry over to it. A program whose file already has an action is not set up again.
+        /// actions for the programs it links; their public defines and include folders carry over
+        /// to it, and it links their libraries too. A program whose file already has an action is not set up again.
         /// </summary>
         public BuiltNativeProgram SetupSpecificConfiguration(NativeProgramConfiguration config, NativeProgramFormat format, NPath path)
         {
@@ -487,12 +487,12 @@ namespace Bee.NativeProgramSupport
             var includes = IncludeDirectories.For(config).Concat(PublicIncludeDirectories.For(config)).ToList();
             var libraries = new List<string>();
             var inputs = new List<NPath>();
-            var pending = new Queue<ILibrary>(Libraries.For(config).Concat(PublicLibraries.For(config)));
+            var pending = new Queue<(ILibrary Library, bool LinkOnly)>(Libraries.For(config).Concat(PublicLibraries.For(config)).Select(l => (l, false)));
             var seen = new HashSet<object>();
             while (pending.Count > 0)
             {
-                var library = pending.Dequeue();
-                if (!seen.Add((library as NativeProgramAsLibrary)?.Program ?? (object)library))
+                var (library, linkOnly) = pending.Dequeue();
+                if (!seen.Add((library as NativeProgramAsLibrary)?.Program ?? (object)library.ToString()))
                     continue;
                 if (library is NativeProgramAsLibrary asLibrary)
                 {
@@ -500,10 +500,16 @@ namespace Bee.NativeProgramSupport
                     var dependency = asLibrary.Program;
                     var built = dependency.SetupSpecificConfiguration(libraryConfig, config.ToolChain.StaticLibraryFormat,
                         Backend.Current.ArtifactsPath.Combine($"{dependency.Name}/{dependency.Name}.{config.ToolChain.StaticLibraryFormat.Extension}"));
-                    defines.AddRange(dependency.PublicDefines.For(libraryConfig));
-                    includes.AddRange(dependency.PublicIncludeDirectories.For(libraryConfig));
+                    if (!linkOnly)
+                    {
+                        defines.AddRange(dependency.PublicDefines.For(libraryConfig));
+                        includes.AddRange(dependency.PublicIncludeDirectories.For(libraryConfig));
+                    }
+                    // A static library resolves nothing by itself: whoever links it links its libraries too.
                     foreach (var publicLibrary in dependency.PublicLibraries.For(libraryConfig))
-                        pending.Enqueue(publicLibrary);
+                        pending.Enqueue((publicLibrary, linkOnly));
+                    foreach (var privateLibrary in dependency.Libraries.For(libraryConfig))
+                        pending.Enqueue((privateLibrary, true));
                     inputs.Add(built.Path);
                     libraries.Add(built.Path.ToString());
                 }
@@ -515,7 +521,8 @@ namespace Bee.NativeProgramSupport
                 }
             }
 
-            var sources = Sources.For(config).ToArray();
+            // A folder stands for the C, C++ and Objective-C files under it.
+            var sources = Sources.For(config).SelectMany(s => s.DirectoryExists() ? s.Files(new[] { "c", "cc", "cpp", "cxx", "m", "mm" }, true) : new[] { s }).ToArray();
             var compiler = SettingsFor(config, config.ToolChain.CreateCompilerSettings());
             var arguments = new List<string>();
             arguments.AddRange(sources.Select(s => s.ToString()));

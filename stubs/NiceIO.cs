@@ -15,7 +15,8 @@ namespace NiceIO
 
         public NPath(string path)
         {
-            _path = path.Replace('\\', '/').TrimEnd('/');
+            var kept = string.Join("/", path.Replace('\\', '/').Split('/').Where(segment => segment != "."));
+            _path = kept == "" && path.StartsWith(".") ? "." : kept.TrimEnd('/');
         }
 
         public static implicit operator NPath(string path) => path == null ? null : new NPath(path);
@@ -24,7 +25,8 @@ namespace NiceIO
 
         public string FileName => Path.GetFileName(_path);
 
-        public NPath Parent => new NPath(Path.GetDirectoryName(_path) ?? "");
+        /// <summary>The folder holding this path; the current folder for a relative bare name.</summary>
+        public NPath Parent => new NPath(Path.GetDirectoryName(_path) is "" && !Path.IsPathRooted(_path) ? "." : Path.GetDirectoryName(_path) ?? "");
 
         public NPath Combine(string relative) => new NPath($"{_path}/{relative}");
 

@@ -196,6 +196,13 @@ namespace Tests
             Assert.Equal((NPath)$"{m_Work}/player/Game.exe", target);
             Assert.Equal(copy.Targets, dependsOn);
 
+            // A player in the current folder gets its data folder there too.
+            var inCurrentFolder = Data(Mode.ConvertAndCompileThroughNativeProgram);
+            inCurrentFolder.CompilationRequest.Outputpath = "Game.exe";
+            Backend.Current = new Backend("artifacts");
+            SetupBuild(inCurrentFolder);
+            Assert.Equal(new NPath[] { "Data/global-metadata.dat" }, Backend.Current.Actions.Single(a => a.Annotation == "CopyFiles").Targets);
+
             Backend.Current = new Backend("artifacts");
             var data = Data(Mode.ConvertAndCompileThroughNativeProgram);
             data.ConversionRequest.DataFolder = $"{m_Work}/player/Data";
@@ -208,9 +215,13 @@ namespace Tests
         [Fact]
         public void WindowsDesktop_LinksTheDllMainHelperAndSetsTheEntryPointOnlyForExecutables()
         {
+            Touch("il2cpp/external/zlib/inflate.c");
+            Touch("il2cpp/external/zlib/contrib/crc32.c");
+            Touch("il2cpp/external/zlib/README");
             var data = Data(Mode.ConvertAndCompileThroughNativeProgram);
             var executable = ArgumentsOf(data, "Build Game");
             var runtime = Backend.Current.Actions.Single(a => a.Annotation.StartsWith("Build il2cpp")).Arguments;
+            var zlib = Backend.Current.Actions.Single(a => a.Annotation.StartsWith("Build zlib")).Arguments;
             data.CompilationRequest.DontLinkCrt = true;
             var withoutCrt = ArgumentsOf(data, "Build Game");
             data.CompilationRequest.IsNotWindowsDll = false;
@@ -224,6 +235,11 @@ namespace Tests
             Assert.Contains("Dbghelp.lib", runtime);
             Assert.Contains("artifacts/Libil2cppLackey/Libil2cppLackey.lib", runtime);
             Assert.Contains($"{m_Work}/il2cpp/build/baselib/release_windows_x64/baselib.dll.lib", runtime);
+            // The player links the runtime's static library and, once each, what that library needs.
+            foreach (var library in new[] { "artifacts/il2cpp/il2cpp.lib", "artifacts/bdwgc/bdwgc.lib", "artifacts/zlib/zlib.lib", "kernel32.lib",
+                         $"{m_Work}/il2cpp/build/baselib/release_windows_x64/baselib.dll.lib" })
+                Assert.Single(executable, library);
+            Assert.Equal(new[] { $"{m_Work}/il2cpp/external/zlib/contrib/crc32.c", $"{m_Work}/il2cpp/external/zlib/inflate.c" }, zlib.Where(a => a.Contains("/external/")));
             Assert.Contains("/ENTRY:wWinMainCRTStartup", executable);
             Assert.DoesNotContain("/SUBSYSTEM:Windows", executable);
             Assert.Contains("/ENTRY:wWinMain", withoutCrt);
@@ -246,8 +262,11 @@ namespace Tests
             var ubsan = ArgumentsOf(data, "Build il2cpp");
             data.CompilationRequest.Configuration = BuildConfiguration.Debug;
             var debug = ArgumentsOf(data, "Build il2cpp");
+            var player = Backend.Current.Actions.Single(a => a.Annotation.StartsWith("Build Game")).Arguments;
 
             Assert.Contains("-framework Foundation", asan);
+            Assert.Contains("-framework Foundation", player);
+            Assert.Contains($"-isysroot {m_Work}/xcode/Xcode12.4.app/SDKs/MacOSX11.1.sdk", player);
             Assert.Contains($"{m_Work}/il2cpp/libil2cpp/os/OSX/TimeZoneInfo.mm", asan);
             Assert.Contains("StrictOverflow=Disabled", asan);
             Assert.Contains("StrictAliasing=Disabled", asan);
