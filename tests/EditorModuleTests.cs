@@ -59,7 +59,7 @@ namespace Tests
             module.OnUnload();
 
             Assert.Contains("kill-server", AdbLog(sdk));
-            Assert.Equal("dev1", DevDeviceList.GetDevices("Android").Single().name);
+            Assert.Equal("dev1", DevDeviceList.GetDevices("Android").Single().id);
             Assert.Null(Usb.DevicesChanged);
             Assert.Null(EditorApplication.editorApplicationQuit);
         }
@@ -161,6 +161,7 @@ namespace Tests
         [Fact]
         public void DiscoveryReusesProxiesForwardsPortsForNewDevicesAndClearsWithoutAdb()
         {
+            AndroidExtensionData.Proxies.Clear();
             var sdk = UseSdk("dev1 google Pixel 7\n");
             var module = new TargetExtension();
             module.OnUsbDevicesChanged(new UsbDevice[10]);
@@ -179,6 +180,25 @@ namespace Tests
             module.OnUsbDevicesChanged(new UsbDevice[12]);
             Assert.Empty(AndroidExtensionData.Proxies);
             Assert.Empty(DevDeviceList.GetDevices("Android"));
+        }
+
+        [Fact]
+        public void BuildWindowRescanPublishesDevicesAndProxiesAsDiscoveryDoes()
+        {
+            var sdk = UseSdk("dev1 google Pixel 7\n");
+            var module = new TargetExtension();
+            module.OnLoad();
+            module.OnUsbDevicesChanged(new UsbDevice[30]);
+            var first = AndroidExtensionData.Proxies.Single();
+            File.WriteAllText(Path.Combine(sdk, "platform-tools", "devices.txt"), "dev1 google Pixel 7\ndev2 samsung S23\n");
+
+            ((AndroidBuildWindowExtension)module.CreateBuildWindowExtension()).FetchTargets();
+            module.OnUnload();
+
+            Assert.Same(first, AndroidExtensionData.Proxies[0]);
+            Assert.Equal("dev2", ((AndroidDeviceProxy)module.CreateDevice("dev2")).Id);
+            Assert.Equal("AndroidPlayer(samsung_S23@ADB:dev2)", DevDeviceList.GetDevices("Android")[1].name);
+            Assert.Contains("-s dev2 reverse tcp:34998 tcp:34999", AdbLog(sdk));
         }
 
         [Fact]
@@ -202,6 +222,9 @@ namespace Tests
                 context.Outputs.AddFileWithContents("order.txt");
                 context.Outputs.AddBuildGradleFile("libraries/extra/build.gradle");
                 context.AddDirectoryToCopy("Assets/res", "unityLibrary/src/main/res");
+                context.AddDirectoryAsGuidToCopy("5b1e0c7d", "launcher/src/main/res");
+                context.AddFileAsGuidToCopy("9a4f3e21", "launcher/icon.png");
+                context.Outputs.AddManifestFile("extra/AndroidManifest.xml");
                 return context;
             }
 
@@ -230,8 +253,10 @@ namespace Tests
                 projectFiles.SetFileContents("order.txt", System.Text.Encoding.UTF8.GetString(projectFiles.AdditionalFilesWithContentsDictionary["order.txt"]) + ", second");
         }
 
-        [Fact]
-        public void BuildPostprocessorRunsModifiersInOrderAndWritesTheirFiles()
+        /// <summary>
+        /// Runs the build postprocessor over a project with the unityLibrary manifest; the Unity project's Assets/res folder holds an icon, each with its .meta file.
+        /// </summary>
+        string PostProcessProject()
         {
             var project = Path.Combine(m_Work, "Prj");
             Directory.CreateDirectory(Path.Combine(project, "unityLibrary/src/main"));
@@ -239,15 +264,42 @@ namespace Tests
             UnityEngine.Application.dataPath = Path.Combine(m_Work, "Assets");
             Directory.CreateDirectory(Path.Combine(m_Work, "Assets/res"));
             File.WriteAllText(Path.Combine(m_Work, "Assets/res/icon.png"), "png");
-            File.WriteAllText(Path.Combine(m_Work, "Assets/res/icon.png.meta"), "meta");
+            File.WriteAllText(Path.Combine(m_Work, "Assets/res/icon.png.meta"), "fileFormatVersion: 2\nguid: 9a4f3e21");
+            File.WriteAllText(Path.Combine(m_Work, "Assets/res.meta"), "fileFormatVersion: 2\nguid: 5b1e0c7d");
 
             new TargetExtension().CreateBuildPostprocessor().PostProcess(new BuildPostProcessArgs { installPath = project });
+            return project;
+        }
+
+        [Fact]
+        public void BuildPostprocessorRunsModifiersInOrderAndWritesTheirFiles()
+        {
+            var project = PostProcessProject();
 
             Assert.Equal("first, second", File.ReadAllText(Path.Combine(project, "order.txt")));
             Assert.Equal("apply plugin: 'com.android.library'", File.ReadAllText(Path.Combine(project, "libraries/extra/build.gradle")));
             Assert.Contains("android:minSdkVersion=\"24\"", File.ReadAllText(Path.Combine(project, "unityLibrary/src/main/AndroidManifest.xml")));
             Assert.True(File.Exists(Path.Combine(project, "unityLibrary/src/main/res/icon.png")));
             Assert.False(File.Exists(Path.Combine(project, "unityLibrary/src/main/res/icon.png.meta")));
+        }
+
+        [Fact]
+        public void BuildPostprocessorCopiesByGuidAsByPath()
+        {
+            var project = PostProcessProject();
+
+            Assert.Equal("png", File.ReadAllText(Path.Combine(project, "launcher/icon.png")));
+            Assert.True(File.Exists(Path.Combine(project, "launcher/src/main/res/icon.png")));
+            Assert.False(File.Exists(Path.Combine(project, "launcher/src/main/res/icon.png.meta")));
+        }
+
+        [Fact]
+        public void BuildPostprocessorWritesADeclaredManifestLeftUnsetAsAnEmptyRoot()
+        {
+            var project = PostProcessProject();
+
+            Assert.EndsWith("<manifest />", File.ReadAllText(Path.Combine(project, "extra/AndroidManifest.xml")));
+            Assert.Equal("first, second", File.ReadAllText(Path.Combine(project, "order.txt")));
         }
 
         [Fact]

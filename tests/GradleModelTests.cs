@@ -43,6 +43,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ParsedFileIsWrittenInItsOwnOrderWithAddedElementsAfterIt()
+        {
+            var text = "pluginManagement {\n    repositories { google() }\n}\ninclude ':launcher', ':unityLibrary'\n" +
+                "dependencyResolutionManagement {\n    repositories { mavenCentral() }\n}";
+            var settings = new GradleSettingsFile();
+            settings.Parse(text);
+            settings.AddElement(new Element("rootProject.name = 'Game'"));
+
+            Assert.Equal(text + "\nrootProject.name = 'Game'", ((GradleSettingsFile)settings.Clone()).ToString());
+        }
+
+        [Fact]
         public void MergeCopiesChangesAndLogsThem()
         {
             var baseFile = new GradlePropertiesFile();

@@ -1,6 +1,6 @@
 /*
- * An element that holds other elements: default elements, declared by the subclass in file order,
- * and custom elements, added by callers or by parsing. A block without a name is written as its
+ * An element that holds other elements: default elements, declared by the subclass, and custom
+ * elements, added by callers or by parsing; elements read from a file are written in its order. A block without a name is written as its
  * children one per line; a named block wraps them in braces. A raw string set on the block
  * replaces all of its children. Parse reads file text into the tree: a statement whose name
  * matches a default element fills it, and any other statement goes to SetCustomElementIfSupported
@@ -24,7 +24,12 @@ namespace Unity.Android.Gradle
         private readonly List<BaseElement> m_Elements = new List<BaseElement>();
 
         /// <summary>
-        /// Gets the elements declared by the block type, in file order.
+        /// IDs of the elements in the order that <see cref="Parse"/> met them in the file.
+        /// </summary>
+        private readonly List<uint> m_FileOrder = new List<uint>();
+
+        /// <summary>
+        /// Gets the elements declared by the block type, in declaration order.
         /// </summary>
         internal IReadOnlyList<BaseElement> DefaultElements => m_DefaultElements;
 
@@ -55,6 +60,7 @@ namespace Unity.Android.Gradle
         protected BaseBlock(BaseBlock block) : base(block)
         {
             m_Name = block.m_Name;
+            m_FileOrder.AddRange(block.m_FileOrder);
             foreach (var element in block.m_Elements)
             {
                 var clone = element.Clone();
@@ -78,11 +84,14 @@ namespace Unity.Android.Gradle
         }
 
         /// <summary>
-        /// Gets the default and custom elements, in file order.
+        /// Gets the elements read from a file in the order it had them, then the others: default elements in
+        /// declaration order, then custom elements.
         /// </summary>
         internal IEnumerable<BaseElement> AllElements()
         {
-            return m_DefaultElements.Concat(m_Elements);
+            var elements = m_DefaultElements.Concat(m_Elements).ToList();
+            return m_FileOrder.Select(id => elements.FirstOrDefault(e => e.GetID() == id)).Where(e => e != null)
+                .Concat(elements.Where(e => !m_FileOrder.Contains(e.GetID())));
         }
 
         /// <summary>
@@ -216,10 +225,14 @@ namespace Unity.Android.Gradle
                 {
                     defaultProperty.SetRaw(statement.Substring(name.Length).Trim().TrimStart('=').Trim());
                 }
-                else if (SetCustomElementIfSupported(statement) == null)
+                else if ((element = SetCustomElementIfSupported(statement)) == null)
                 {
-                    AddElement(new Element(statement));
+                    element = new Element(statement);
+                    AddElement(element);
                 }
+
+                if (!m_FileOrder.Contains(element.GetID()))
+                    m_FileOrder.Add(element.GetID());
             }
         }
 

@@ -88,7 +88,15 @@ namespace UnityEditor.Android
             if(!AndroidExtensionData.ShouldRefresh(deviceCount))
                 return;
             
-            var targets = GetTargetsWithRetries(ex);
+            PublishDevices(TargetName, ctx, GetTargetsWithRetries(ex));
+        }
+
+        /// <summary>
+        /// Lists the targets as the platform's devices and rebuilds the proxies for them; the
+        /// build window's target scanner publishes its scans through here too.
+        /// </summary>
+        internal static void PublishDevices(string targetName, AndroidDeploymentTargetsExtension.AndroidDeploymentTargetsMainThreadContext ctx, System.Collections.Generic.List<DeploymentTargetIdAndStatus> targets)
+        {
             // Snapshotting before clearing lets proxies of devices that are still present be kept;
             // proxies of devices that have gone are dropped.
             var cachedProxies = AndroidExtensionData.Proxies.ToArray();
@@ -106,7 +114,7 @@ namespace UnityEditor.Android
                 var device = new DevDevice(
                         x.id.id,
                         connectionString,
-                        TargetName, TargetName,
+                        targetName, targetName,
                         DevDeviceState.Connected,
                         DevDeviceFeatures.PlayerConnection);
 
@@ -139,7 +147,7 @@ namespace UnityEditor.Android
                 // it because it has no proxy.
                 devices.Add(device);
             }
-            DevDeviceList.Update(TargetName, devices.ToArray());
+            DevDeviceList.Update(targetName, devices.ToArray());
         }
     }
 }

@@ -2,9 +2,11 @@
  * Runs after the player's Gradle project is generated. Every AndroidProjectFilesModifier in the
  * loaded assemblies runs in callbackOrder: its Setup declares outputs and copies, the project's
  * files are read into an AndroidProjectFiles (manifests through the manifest Parser, Gradle files
- * through the Gradle model; declared outputs start from the file on disk or empty), its
+ * through the Gradle model; declared outputs start from the file on disk or empty, a manifest
+ * from an empty manifest root), its
  * OnModifyAndroidProjectFiles changes them, and they are written back with the declared copies.
- * Copy sources are relative to the Unity project, destinations to the Gradle project.
+ * Copy sources are relative to the Unity project (a GUID is resolved to its asset's path first),
+ * destinations to the Gradle project.
  */
 using System;
 using System.Collections.Generic;
@@ -64,7 +66,7 @@ namespace UnityEditor.Android
                     .ToDictionary(p => p, p => Gradle<ModuleBuildGradleFile>(p))
             };
             foreach (var path in outputs.AdditionalManifests)
-                files.AdditionalManifestsDictionary[path] = ReadManifest(project, path) ?? new AndroidManifestFile();
+                files.AdditionalManifestsDictionary[path] = ReadManifest(project, path) ?? new AndroidManifestFile { Manifest = new Manifest() };
             foreach (var path in outputs.AdditionalBuildGradleFiles)
                 files.AdditionalBuildGradleFilesDictionary[path] = ReadGradle<ModuleBuildGradleFile>(project, path) ?? new ModuleBuildGradleFile();
             foreach (var path in outputs.AdditionalGradleSettings)
@@ -90,9 +92,11 @@ namespace UnityEditor.Android
                 WriteFile(project, file.Key, file.Value);
 
             var unityProject = Path.GetDirectoryName(Application.dataPath);
-            foreach (var copy in context.AdditionalFilesToCopy.Values)
+            foreach (var copy in context.AdditionalFilesToCopy.Values.Concat(context.AdditionalFilesAsGUIDsToCopy.Values
+                .Select(c => c with { SourceFile = AssetDatabase.GUIDToAssetPath(c.SourceFile) })))
                 WriteFile(project, copy.DestinationFile, File.ReadAllBytes(Path.Combine(unityProject, copy.SourceFile)));
-            foreach (var copy in context.AdditionalDirectoriesToCopy.Values)
+            foreach (var copy in context.AdditionalDirectoriesToCopy.Values.Concat(context.AdditionalDirectoriesAsGUIDsToCopy.Values
+                .Select(c => c with { SourceDirectory = AssetDatabase.GUIDToAssetPath(c.SourceDirectory) })))
             {
                 var source = Path.Combine(unityProject, copy.SourceDirectory);
                 foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))

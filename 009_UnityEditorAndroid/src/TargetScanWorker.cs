@@ -1,13 +1,12 @@
 /*
  * Rescans the deployment targets in the background and publishes them as the platform's device
- * list. One scan runs at a time; a request while one runs is dropped, and Dispose waits for the
+ * list with their proxies, as device discovery does. One scan runs at a time; a request while one runs is dropped, and Dispose waits for the
  * running scan.
  */
 using System;
-using System.Linq;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEditor.DeploymentTargets;
-using UnityEditor.Hardware;
 
 namespace UnityEditor.Android
 {
@@ -34,10 +33,9 @@ namespace UnityEditor.Android
 
         void Scan(IDeploymentTargetsMainThreadContext context)
         {
-            var targets = context == null ? new DevDevice[0] : m_Extension.GetKnownTargets(context)
-                .Select(t => new DevDevice(t.id.id, t.id.id, m_TargetName, m_TargetName, DevDeviceState.Connected, DevDeviceFeatures.PlayerConnection))
-                .ToArray();
-            DevDeviceList.Update(m_TargetName, targets);
+            // Without ADB there are no targets, so the devices and proxies are cleared as discovery clears them.
+            var targets = context == null ? new List<DeploymentTargetIdAndStatus>() : m_Extension.GetKnownTargets(context);
+            TargetExtension.PublishDevices(m_TargetName, (AndroidDeploymentTargetsExtension.AndroidDeploymentTargetsMainThreadContext)context, targets);
         }
 
         public void Dispose()
