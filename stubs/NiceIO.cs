@@ -26,7 +26,7 @@ namespace NiceIO
         public string FileName => Path.GetFileName(_path);
 
         /// <summary>The folder holding this path; the current folder for a relative bare name.</summary>
-        public NPath Parent => new NPath(Path.GetDirectoryName(_path) is "" && !Path.IsPathRooted(_path) ? "." : Path.GetDirectoryName(_path) ?? "");
+        public NPath Parent => new NPath(Path.GetDirectoryName(_path) switch { null => "", "" => ".", var parent => parent });
 
         public NPath Combine(string relative) => new NPath($"{_path}/{relative}");
 

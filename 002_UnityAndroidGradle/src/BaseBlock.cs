@@ -1,7 +1,7 @@
 /*
  * An element that holds other elements: default elements, declared by the subclass, and custom
- * elements, added by callers or by parsing; elements read from a file are written in its order. A block without a name is written as its
- * children one per line; a named block wraps them in braces. A raw string set on the block
+ * elements, added by callers or by parsing; elements read from a file are written in its order.
+ * A block without a name is written as its children one per line; a named block wraps them in braces. A raw string set on the block
  * replaces all of its children. Parse reads file text into the tree: a statement whose name
  * matches a default element fills it, and any other statement goes to SetCustomElementIfSupported
  * and, when no element takes it, becomes a custom Element.

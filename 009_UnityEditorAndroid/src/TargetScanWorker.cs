@@ -1,7 +1,7 @@
 /*
  * Rescans the deployment targets in the background and publishes them as the platform's device
- * list with their proxies, as device discovery does. One scan runs at a time; a request while one runs is dropped, and Dispose waits for the
- * running scan.
+ * list with their proxies, as device discovery does. One scan runs at a time; a request while one
+ * runs is dropped, and Dispose waits for the running scan.
  */
 using System;
 using System.Collections.Generic;
