@@ -75,6 +75,30 @@ namespace Tests
         }
 
         [Fact]
+        public void NestedBlockChangesAreLoggedAfterTheRemovalsOfItsSiblings()
+        {
+            var settings = new GradleSettingsFile();
+            settings.AddElement(new Element("include 'old'"));
+            var block = new PluginManagement();
+            settings.AddElement(block);
+            var name = new PropertyString("name", AssignType.Equals);
+            block.AddElement(name);
+            name.Set("a");
+            var mods = (GradleSettingsFile)settings.Clone();
+            mods.RemoveElement(settings.Elements.First().GetID());
+            ((BaseBlock)mods.Elements.Single()).Elements.OfType<PropertyString>().Single().Set("b");
+            var state = new MergeState();
+
+            Merger.MergeElements(settings, mods, state, false);
+
+            var messages = state.Log.Select(l => l.GenerateLogMessage()).ToList();
+            Assert.Equal(2, messages.Count);
+            Assert.StartsWith("Removing", messages[0]);
+            Assert.StartsWith("Modifying property: name", messages[1]);
+            Assert.Equal("b", name.Get());
+        }
+
+        [Fact]
         public void SecondChangeOfSameElementIsConflictWhenModsDoNotResolve()
         {
             var baseFile = new GradlePropertiesFile();

@@ -38,6 +38,10 @@ namespace Tests
             Assert.Equal("unknown", activity.CustomElements.Single().GetName());
             Assert.Equal(23, file.Manifest.UsesSdk.Attributes.MinSdkVersion.Get());
             Assert.False(file.Manifest.SupportsScreens.IsIncluded);
+
+            // A known tag under a parent that does not list it stays custom, and so do its children.
+            var misplaced = Parse("<manifest><application><intent-filter><action name=\"MAIN\" /></intent-filter></application></manifest>");
+            Assert.Equal("action", misplaced.Manifest.Application.CustomElements.Single().CustomElements.Single().GetName());
         }
 
         [Fact]
@@ -96,6 +100,35 @@ namespace Tests
             Assert.Empty(file.Manifest.UsesPermissionList);
             Assert.Contains(state.Log, l => l.Event == Unity.Android.Gradle.MergeStateInfoEvent.Removing && l.Path == "manifest:uses-permission[android.permission.CAMERA]");
             Assert.Empty(state.Conflicts);
+
+            // An attribute that a merge left without a value takes a value again.
+            var relabel = (Manifest)file.Manifest.Clone();
+            relabel.Application.SetCustomAttribute("android:label", null);
+            Merger.MergeElements(file.Manifest, relabel, state, true);
+            relabel.Application.SetCustomAttribute("android:label", "Again");
+            Merger.MergeElements(file.Manifest, relabel, state, true);
+            Assert.Equal("Again", file.Manifest.Application.GetCustomAttribute("android:label").Value);
+        }
+
+        [Fact]
+        public void ListMergePairsAnItemThatIsNotIncludedWithItsPartner()
+        {
+            var file = Parse(k_Manifest);
+            var mods = (Manifest)file.Manifest.Clone();
+            var permission = file.Manifest.UsesPermissionList.Single();
+            permission.Remove();
+            file.Manifest.UsesPermissionList.AddElement(permission);
+
+            Merger.MergeElements(file.Manifest.UsesPermissionList, mods.UsesPermissionList, new MergeState(), false);
+            var added = file.Manifest.UsesPermissionList.Single();
+            Assert.True(added.IsIncluded);
+            Assert.Equal(permission.GetID(), added.GetID());
+
+            var excluded = mods.UsesPermissionList.Single();
+            excluded.Remove();
+            mods.UsesPermissionList.AddElement(excluded);
+            Merger.MergeElements(file.Manifest.UsesPermissionList, mods.UsesPermissionList, new MergeState(), false);
+            Assert.Empty(file.Manifest.UsesPermissionList);
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Unity.Android.Gradle
         internal static T MergeElements<T>(T baseBlock, T mods, MergeState mergeState, bool modsResolveConflicts) where T : BaseBlock
         {
             // Entries for this block are gathered in a copy of the state and folded back into
-            // mergeState just before each return that follows EnterElement.
+            // mergeState just before each return.
             var mergeLog = mergeState.Clone();
             // Both blocks must come from the same element. A clone keeps its source ID, which is
             // how a modified copy is paired with its base.
@@ -47,6 +47,7 @@ namespace Unity.Android.Gradle
             {
                 if (baseBlock.GetVersion() != mods.GetVersion()) // just for log purposes
                     mergeLog.AddLog(new ElementMergeInfo(mergeState.GetPath(), MergeStateInfoEvent.Removing, baseBlock, mods));
+                mergeState.MergeLogs(mergeLog);
                 return baseBlock;
             }
 
@@ -371,7 +372,7 @@ namespace Unity.Android.Gradle
                 else if (element is BaseBlock baseBlock)
                 {
                     var mod = mods.Elements.First(modsEl => modsEl.GetID() == element.GetID()) as BaseBlock;
-                    MergeElements(baseBlock, mod, mergeState, modsResolveConflicts);
+                    MergeElements(baseBlock, mod, tempLog, modsResolveConflicts);
                 }
 
                 childrenLog.MergeLogs(tempLog);

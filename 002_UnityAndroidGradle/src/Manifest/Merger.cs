@@ -128,8 +128,8 @@ namespace Unity.Android.Gradle.Manifest
         /// <summary>
         /// Pairs base and mods children by GetID; ToDictionary throws ArgumentException if either
         /// list holds two items with the same ID. Example with base IDs {1,2,3} and mods IDs
-        /// {2,3,4}: 1 is removed, 2 and 3 are merged recursively if the mods item is included, and
-        /// 4 is added to the base list.
+        /// {2,3,4}: 1 is removed, 2 and 3 are merged recursively (a mods item that is not included
+        /// removes its base), and 4 is added to the base list.
         /// </summary>
         internal static ElementsList<T> MergeElements<T>(ElementsList<T> baseElements, ElementsList<T> mods, MergeState mergeState,
             bool modsResolveConflicts) where T : BaseElement
@@ -169,17 +169,19 @@ namespace Unity.Android.Gradle.Manifest
             // Logically it should make more sense to loop though the mods and add/merge all of them.
             foreach (var item in modChildElements)
             {
-                // Only an included mods item that has a base partner is merged. A mods item that
-                // is not included goes to the else branch even when the base has that ID.
-                if (item.Value.IsIncluded &&
-                    baseChildElements.TryGetValue(item.Key, out var baseElement))
+                // A mods item that has a base partner is merged, which also removes the base when
+                // the mods item is not included; only a mods item without one is added.
+                if (baseChildElements.TryGetValue(item.Key, out var baseElement))
                 {
                     // Earlier Modifying conflicts for this element ID are marked resolved before
                     // recursing. Entries are shared between clones, so this also affects the
                     // caller's copy, and only a clash found by the child merge is reported afresh.
                     elementsMergeLog.ResolveConflict(item.Key, MergeStateInfoEvent.Modifying);
                     var elementMergeLog = mergeState.Clone();
-                    MergeElements(baseChildElements[item.Value.GetID()], item.Value, elementMergeLog, modsResolveConflicts);
+                    // A base that is not included is replaced in its list by the returned clone.
+                    var mergedElement = MergeElements(baseElement, item.Value, elementMergeLog, modsResolveConflicts);
+                    if (mergedElement != baseElement)
+                        baseElements[baseElements.ToList().IndexOf(baseElement)] = mergedElement;
                     elementsMergeLog.MergeLogs(elementMergeLog);
                 }
                 else
@@ -274,7 +276,7 @@ namespace Unity.Android.Gradle.Manifest
                 if (baseElement.CustomAttributes.TryGetValue(modAttributePair.Key, out var attribute))
                 {
                     // Same value and version means there is nothing to log or update.
-                    if (attribute.Value.Equals(modsAttribute.Value) && attribute.Version == modsAttribute.Version)
+                    if (Equals(attribute.Value, modsAttribute.Value) && attribute.Version == modsAttribute.Version)
                     {
                         continue;
                     }

@@ -4,7 +4,7 @@
  * nodes are ignored. Each element is created by the IParseable operator for its tag and takes all
  * its XML attributes as custom attributes. Known children are handed back to that operator through
  * SetChild. Children the operator does not list, and all children of an element without an
- * operator, become custom elements whose own children are parsed the same way.
+ * operator, become custom elements, and so do all their descendants.
  */
 using System;
 using System.Collections.Generic;
@@ -79,11 +79,9 @@ namespace Unity.Android.Gradle.Manifest
                         }
                     }
                     var customElement = parent.AddCustomElement(xmlChildNode.Name, attributes);
-                    // The custom child's own operator, if any, decides which of its children
-                    // become typed elements. When there is none, every descendant is stored as a
-                    // custom element.
-                    var childOperator = OperatorFactory.GetOperator<IParseable>(xmlChildNode.Name);
-                    ParseElementChildren(xmlChildNode as XmlElement, customElement, childOperator);
+                    // A custom element holds no typed children, so every descendant is stored as
+                    // a custom element, even under a tag that has an operator.
+                    ParseElementChildren(xmlChildNode as XmlElement, customElement, null);
                     continue;
                 }
 
