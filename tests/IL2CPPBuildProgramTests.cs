@@ -225,6 +225,7 @@ namespace Tests
             data.CompilationRequest.DontLinkCrt = true;
             var withoutCrt = ArgumentsOf(data, "Build Game");
             data.CompilationRequest.IsNotWindowsDll = false;
+            data.CompilationRequest.IncrementalGCTimeSlice = 5;
             var dll = ArgumentsOf(data, "Build Game");
             var dllRuntime = Backend.Current.Actions.Single(a => a.Annotation.StartsWith("Build il2cpp")).Arguments;
 
@@ -248,11 +249,17 @@ namespace Tests
             Assert.Contains("/SUBSYSTEM:Windows", dll);
             Assert.DoesNotContain(dll, a => a.StartsWith("/ENTRY"));
             Assert.DoesNotContain(runtime, a => a.Contains("framework") || a.StartsWith("StrictOverflow"));
+            // Incremental collection needs write barriers.
+            Assert.DoesNotContain("-DIL2CPP_ENABLE_WRITE_BARRIERS=1", runtime);
+            Assert.Contains("-DIL2CPP_ENABLE_WRITE_BARRIERS=1", dllRuntime);
+            Assert.Contains("-DIL2CPP_INCREMENTAL_TIME_SLICE=5", dll);
+            Assert.Single(executable, a => a.StartsWith("Pch="));
         }
 
         [Fact]
         public void MacOSX_AddsFrameworksAndTheSanitizerAndWarningSettingsOfTheConfiguration()
         {
+            Touch("cpp/Icalls.c");
             var data = Data(Mode.ConvertAndCompileThroughNativeProgram, "OSX", "arm64");
             data.CompilationRequest.Configuration = BuildConfiguration.Asan;
             data.CompilationRequest.TreatWarningsAsErrors = true;
@@ -267,6 +274,9 @@ namespace Tests
             Assert.Contains("-framework Foundation", asan);
             Assert.Contains("-framework Foundation", player);
             Assert.Contains($"-isysroot {m_Work}/xcode/Xcode12.4.app/SDKs/MacOSX11.1.sdk", player);
+            // Each generated file gets one precompiled header, the C one for C files.
+            Assert.Equal(new[] { $"Pch={m_Work}/il2cpp/libil2cpp/pch/pch-c.h:{m_Work}/cpp/Icalls.c", $"Pch={m_Work}/il2cpp/libil2cpp/pch/pch-cpp.hpp:{m_Work}/cpp/Bulk.cpp" },
+                player.Where(a => a.StartsWith("Pch=")).OrderBy(a => a));
             Assert.Contains($"{m_Work}/il2cpp/libil2cpp/os/OSX/TimeZoneInfo.mm", asan);
             Assert.Contains("StrictOverflow=Disabled", asan);
             Assert.Contains("StrictAliasing=Disabled", asan);

@@ -161,12 +161,13 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 			generatedCodeProgram.Sources.CopyTo(sources);
 			IEnumerable<NPath> fileList = sources.ForAny();
 			IEnumerable<NPath> fileCpp = fileList.Where((NPath f) => f.HasExtension(".cpp"));
-			// Each library variant adds two headers: the C header for every source file and the
-			// C++ header for .cpp files only. The IfBigLibIl2Cpp and IfTinyLibIl2Cpp conditions
+			IEnumerable<NPath> fileC = fileList.Where((NPath f) => !f.HasExtension(".cpp"));
+			// Each library variant adds two headers: the C++ header for .cpp files and the C
+			// header for the other source files. The IfBigLibIl2Cpp and IfTinyLibIl2Cpp conditions
 			// decide which pair applies.
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfBigLibIl2Cpp, base.BigLibIl2CppDir + "/pch/pch-c.h", fileList);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfBigLibIl2Cpp, base.BigLibIl2CppDir + "/pch/pch-c.h", fileC);
 			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfBigLibIl2Cpp, base.BigLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfTinyLibIl2Cpp, base.TinyLibIl2CppDir + "/pch/pch-c.h", fileList);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfTinyLibIl2Cpp, base.TinyLibIl2CppDir + "/pch/pch-c.h", fileC);
 			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfTinyLibIl2Cpp, base.TinyLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
 		}
 

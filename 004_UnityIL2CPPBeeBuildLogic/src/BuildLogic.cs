@@ -125,7 +125,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
                         ((CompilationRequestConfiguration) compilationRequest).SettingsForConversionAndCompilation.WriteBarrierValidation,
                     "IL2CPP_ENABLE_STRICT_WRITE_BARRIERS=1", "IL2CPP_ENABLE_WRITE_BARRIER_VALIDATION=1");
 
-                program.PublicDefines.Add(npc => ((CompilationRequestConfiguration) npc).SettingsForConversionAndCompilation.WriteBarrierValidation,
+                program.PublicDefines.Add(npc => ((CompilationRequestConfiguration) npc).SettingsForConversionAndCompilation.WriteBarrierValidation || npc.CompilationSettings.IncrementalGCTimeSlice != 0,
                     "IL2CPP_ENABLE_WRITE_BARRIERS=1");
 
                 // The define appears only when the time slice is nonzero; a slice of 5 gives

@@ -174,15 +174,17 @@ namespace Unity.IL2CPP.Bee.BuildLogic.MacOSX
             // Only .cpp files are in this subset, so the C++ header is attached to them and not to
             // .c files.
             var allGeneratedCppFiles_Cpp = allGeneratedCppFiles.Where(f => f.HasExtension(".cpp"));
+            // The rest take the C header, so each file gets one precompiled header.
+            var allGeneratedCppFiles_C = allGeneratedCppFiles.Where(f => !f.HasExtension(".cpp"));
 
             // Big lib il2cpp
             // C++ files use C++ precompiled headers
-            generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfBigLibIl2Cpp, $"{BigLibIl2CppDir}/pch/pch-c.h", allGeneratedCppFiles);
+            generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfBigLibIl2Cpp, $"{BigLibIl2CppDir}/pch/pch-c.h", allGeneratedCppFiles_C);
             generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfBigLibIl2Cpp, $"{BigLibIl2CppDir}/pch/pch-cpp.hpp", allGeneratedCppFiles_Cpp);
 
             // Tiny lib il2cpp
             // C++ files use C++ precompiled headers
-            generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfTinyLibIl2Cpp, $"{TinyLibIl2CppDir}/pch/pch-c.h", allGeneratedCppFiles);
+            generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfTinyLibIl2Cpp, $"{TinyLibIl2CppDir}/pch/pch-c.h", allGeneratedCppFiles_C);
             generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfTinyLibIl2Cpp, $"{TinyLibIl2CppDir}/pch/pch-cpp.hpp", allGeneratedCppFiles_Cpp);
         }
 
