@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using Unity.Android.Gradle;
 using Unity.Android.Types;
@@ -176,8 +178,22 @@ namespace Tests
             Assert.Contains("-s dev2 reverse tcp:34998 tcp:34999", log);
             Assert.Single(log.Split('\n'), l => l.StartsWith("-s dev1 reverse"));
 
-            File.Delete(Path.Combine(sdk, "platform-tools", "adb"));
+            // A device that ADB lists only from the second attempt on is found by a retry.
+            int Scans() => AdbLog(sdk).Split('\n').Count(l => l == "devices");
+            var scans = Scans();
+            var lateListing = Task.Run(() =>
+            {
+                while (Scans() == scans)
+                    Thread.Sleep(10);
+                Thread.Sleep(100);
+                File.WriteAllText(Path.Combine(sdk, "platform-tools", "devices.txt"), "dev1 google Pixel 7\ndev2 samsung S23\ndev3 sony Xperia\n");
+            });
             module.OnUsbDevicesChanged(new UsbDevice[12]);
+            lateListing.Wait();
+            Assert.Equal("dev3", AndroidExtensionData.Proxies[2].Id);
+
+            File.Delete(Path.Combine(sdk, "platform-tools", "adb"));
+            module.OnUsbDevicesChanged(new UsbDevice[13]);
             Assert.Empty(AndroidExtensionData.Proxies);
             Assert.Empty(DevDeviceList.GetDevices("Android"));
         }

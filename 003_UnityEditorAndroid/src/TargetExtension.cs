@@ -37,10 +37,11 @@ namespace UnityEditor.Android
         private const float k_IterStep = 1f / k_MaxRetries;
 
         /// <summary>
-        /// The loop stops as soon as the target count equals the current proxy count, which still
-        /// holds the previous scan's proxies at this point. For example, with 2 cached proxies and
-        /// 3 devices plugged in, all six attempts run, and the last result is returned even if the
-        /// counts never matched.
+        /// The loop stops as soon as the target count differs from the current proxy count, which
+        /// still holds the previous scan's proxies at this point. For example, with 2 cached
+        /// proxies and a third device that ADB lists only on the second attempt, the scan stops
+        /// there; when the counts never differ, all six attempts run and the last result is
+        /// returned.
         /// </summary>
         private System.Collections.Generic.List<DeploymentTargetIdAndStatus> GetTargetsWithRetries(IDeploymentTargetsExtension ex)
         {
@@ -57,7 +58,7 @@ namespace UnityEditor.Android
                 // Wait, adb devices command is expensive
                 Thread.Sleep(k_RetryDelay);
                 targets = ex.GetKnownTargets(ctx);
-                if (targets.Count == AndroidExtensionData.Proxies.Count)
+                if (targets.Count != AndroidExtensionData.Proxies.Count)
                     break;
             }
 
