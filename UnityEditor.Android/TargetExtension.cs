@@ -4,7 +4,7 @@
  * root and USB changes, then builds a target scanner around the cached deployment targets
  * extension, which rescans after each build window target fetch; OnUnload removes the same
  * handlers. USB or SDK changes flow through OnUsbDevicesChanged in the discovery part of this
- * class (003). CreateDevice
+ * class (TargetExtension.DeviceDiscovery.cs). CreateDevice
  * then looks up a proxy from AndroidExtensionData.Proxies by id. Most Create methods hand out one
  * lazily created extension per module, and the build window is shared through a static field.
  */

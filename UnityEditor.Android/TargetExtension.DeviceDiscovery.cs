@@ -1,6 +1,6 @@
 /*
  * Device discovery part of the Android platform module (load, unload and the factories are in
- * the 009 part). A USB change or SDK path change triggers device discovery. Discovery
+ * TargetExtension.cs). A USB change or SDK path change triggers device discovery. Discovery
  * asks the deployment targets extension for connected devices, retrying behind a progress bar,
  * then rebuilds the shared AndroidExtensionData.Proxies list. Cached proxies are reused by id, and
  * reverse port forwarding is set up for new devices. CreateDevice later hands out only proxies
