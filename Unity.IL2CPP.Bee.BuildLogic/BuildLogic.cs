@@ -43,7 +43,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
         /// below are all resolved under it.
         /// </summary>
         private NPath Il2CppDistributionDirectory =>
-            (NPath) EnvironmentData.Il2cppDistributionDirectory;
+            EnvironmentData.Il2cppDistributionDirectory;
 
         private EnvironmentData EnvironmentData { get; }
         
@@ -122,10 +122,10 @@ namespace Unity.IL2CPP.Bee.BuildLogic
             })
             {
                 program.PublicDefines.Add(compilationRequest =>
-                        ((CompilationRequestConfiguration) compilationRequest).SettingsForConversionAndCompilation.WriteBarrierValidation,
+                        compilationRequest.SettingsForConversionAndCompilation.WriteBarrierValidation,
                     "IL2CPP_ENABLE_STRICT_WRITE_BARRIERS=1", "IL2CPP_ENABLE_WRITE_BARRIER_VALIDATION=1");
 
-                program.PublicDefines.Add(npc => ((CompilationRequestConfiguration) npc).SettingsForConversionAndCompilation.WriteBarrierValidation || npc.CompilationSettings.IncrementalGCTimeSlice != 0,
+                program.PublicDefines.Add(npc => npc.SettingsForConversionAndCompilation.WriteBarrierValidation || npc.CompilationSettings.IncrementalGCTimeSlice != 0,
                     "IL2CPP_ENABLE_WRITE_BARRIERS=1");
 
                 // The define appears only when the time slice is nonzero; a slice of 5 gives
@@ -185,7 +185,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
         NPath BigLibIl2CppDir => $"{Il2CppDistributionDirectory}/libil2cpp";
         NPath TinyLibIl2CppDir => $"{Il2CppDistributionDirectory}/libil2cpptiny";
         NPath BdwgcDirectory => $"{Il2CppDistributionDirectory}/external/bdwgc";
-        NPath DirectoryHoldingLinkerAndIL2CPP => (NPath) EnvironmentData.DirectoryHoldingLinkerAndIL2CPP;
+        NPath DirectoryHoldingLinkerAndIL2CPP => EnvironmentData.DirectoryHoldingLinkerAndIL2CPP;
         /// <summary>
         /// Extension lists for the recursive source globs; the Objective-C list is used only when
         /// the toolchain platform is MacOSXPlatform.
@@ -425,10 +425,10 @@ namespace Unity.IL2CPP.Bee.BuildLogic
         IEnumerable<string> LinkerArgsFor(LinkRequest linker, string[] additionalArgsCmdLine = null)
         {
             var additionalArgs = Environment.GetEnvironmentVariable("UNITYLINKER_ADDITIONAL_ARGS");
-            var enumerable = OptionObjectsGraph.ToCommandLine(linker);
+            var commandLine = OptionObjectsGraph.ToCommandLine(linker);
             if (!string.IsNullOrWhiteSpace(additionalArgs))
-                enumerable = enumerable.Append(additionalArgs);
-            return enumerable.Concat(additionalArgsCmdLine ?? System.Array.Empty<string>());
+                commandLine = commandLine.Append(additionalArgs);
+            return commandLine.Concat(additionalArgsCmdLine ?? System.Array.Empty<string>());
         }
         /// <summary>
         /// Every file in the tool directory counts as an input, so any change to the linker or
@@ -448,7 +448,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
         /// </summary>
         public FilesBundle SetupLink(LinkRequest linkRequest, string[] additionalArgs = null)
         {
-            var commandlButLinker = LinkerArgsFor(linkRequest, additionalArgs);
+            var commandLine = LinkerArgsFor(linkRequest, additionalArgs);
             var linkerInputFiles = LinkerInputFilesFor(linkRequest);
             var targets = ObjectsAsAPI.ExtractTargetsFromAttributesIn(linkRequest);
 
@@ -457,7 +457,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
                 targets.Item1,
                 linkerInputFiles.ToArray(),
                 EnvironmentData.LinkerInvocationString,
-                commandlButLinker.ToArray(),
+                commandLine.ToArray(),
                 useresponsefile: true,
                 additionalHashingFiles: targets.Item2,
                 allowUnwrittenOutputFiles: true
@@ -465,7 +465,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
 
             // The bundle is read at the link request's Out path, so the linker must write its
             // assemblies there for later steps to see them.
-            return FilesBundle.ReadFromDisk((NPath)linkRequest.Out, new[] { "dll", "exe", "winmd", "pdb" });
+            return FilesBundle.ReadFromDisk(linkRequest.Out, new[] { "dll", "exe", "winmd", "pdb" });
         }
 
         /// <summary>
@@ -475,8 +475,8 @@ namespace Unity.IL2CPP.Bee.BuildLogic
         IEnumerable<string> ToCommandLine(Il2CppCommandLineArguments commandLineArguments)
         {
             var additionalArgs = Environment.GetEnvironmentVariable("IL2CPP_ADDITIONAL_ARGS");
-            var toCommandLine = OptionObjectsGraph.ToCommandLine(commandLineArguments).ToArray();
-            return string.IsNullOrWhiteSpace(additionalArgs)? toCommandLine : toCommandLine.Append(additionalArgs);
+            var commandLine = OptionObjectsGraph.ToCommandLine(commandLineArguments).ToArray();
+            return string.IsNullOrWhiteSpace(additionalArgs)? commandLine : commandLine.Append(additionalArgs);
         }
 
         /// <summary>
@@ -674,9 +674,9 @@ namespace Unity.IL2CPP.Bee.BuildLogic
             // place.
             ApplySettingsValidForAllPrograms(program);
 
-            foreach (var config in PlatformBuildLogics)
+            foreach (var platformBuildLogic in PlatformBuildLogics)
             {
-                config.ConfigureGeneratedCodeProgram(program);
+                platformBuildLogic.ConfigureGeneratedCodeProgram(program);
             }
 
             return new ConversionResultNativeProgram

@@ -29,7 +29,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
             ForMyPlatform = npc => npc.ToolChain.Platform == Platform; 
             // Libraries are resolved per configuration when they are needed, and only for
             // configurations of this platform.
-            SetupBaseLib = program => program.Libraries.Add(ForMyPlatform, _ => GetBaseLibLibraries(_, environmentData));
+            SetupBaseLib = program => program.Libraries.Add(ForMyPlatform, config => GetBaseLibLibraries(config, environmentData));
         }
 
         private PrecompiledLibrary[] GetBaseLibLibraries(NativeProgramConfiguration config, EnvironmentData env)
@@ -42,7 +42,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic
                 return GetBaseLibLibrariesForBaselibDirPath(legacyBaselibDir, config);
             }
 
-            return GetBaseLibLibrariesForBaselibDirPath((NPath)env.BaselibDirectory, config);
+            return GetBaseLibLibrariesForBaselibDirPath(env.BaselibDirectory, config);
         }
 
         protected virtual NPath GetBaseLibLibraryFolderForConfig(NativeProgramConfiguration config)

@@ -48,7 +48,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 		/// <summary>
 		/// Creates a new array on every read, and it is read only once, to build WarningPolicies.
 		/// </summary>
-		private static string[] SilentWarnings => new string[10] { "4102", "4800", "4056", "4190", "4723", "4467", "4503", "4996", "4200", "4834" };
+		private static string[] SilentWarnings => new string[] { "4102", "4800", "4056", "4190", "4723", "4467", "4503", "4996", "4200", "4834" };
 
 		/// <summary>
 		/// Each listed warning is neither printed nor turned into an error, and
@@ -63,17 +63,16 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 			NativeProgram nativeProgram = new NativeProgram("Libil2cppLackey");
 			nativeProgram.Sources.Add(environmentData.Il2cppDistributionDirectory + "/Libil2cppLackey/DllMain.cpp");
 			nativeProgram.Exceptions.Add(enabled: false);
-			NativeProgram nativeProgram2 = nativeProgram;
 			// Gives the helper the same SDK build-version define and MSVC compiler options as
 			// every other program.
-			ApplySettingsValidForAllPrograms(nativeProgram2);
+			ApplySettingsValidForAllPrograms(nativeProgram);
 			// With /NODEFAULTLIB on the next line, the DLL links no default libraries and starts
 			// at DllMain instead of a CRT startup routine.
-			nativeProgram2.DynamicLinkerSettingsForMsvc().Add((MsvcDynamicLinker l) => l.WithEntryPoint("DllMain"));
-			nativeProgram2.DynamicLinkerSettingsForMsvc().Add((MsvcDynamicLinker l) => l.WithCustomFlags_workaround("/NODEFAULTLIB"));
+			nativeProgram.DynamicLinkerSettingsForMsvc().Add((MsvcDynamicLinker l) => l.WithEntryPoint("DllMain"));
+			nativeProgram.DynamicLinkerSettingsForMsvc().Add((MsvcDynamicLinker l) => l.WithCustomFlags_workaround("/NODEFAULTLIB"));
 			// Always built as a precompiled library in Release, whatever code generation the
 			// requesting configuration uses.
-			LackeyLibrary = new NativeProgramAsLibrary(nativeProgram2)
+			LackeyLibrary = new NativeProgramAsLibrary(nativeProgram)
 			{
 				BuildMode = NativeProgramLibraryBuildMode.PrecompiledLibrary,
 				ConfigurationCustomizationCallback = (NativeProgramConfiguration c) => c.WithCodeGen(CodeGen.Release)
@@ -84,11 +83,11 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 
 		public override void ConfigureReusableNativePrograms(ReusableNativePrograms reusableNativePrograms)
 		{
-			reusableNativePrograms.MonoEgLibRuntimeDebugger.Sources.Add(ForMyPlatform, base.MonoSourcesDirectory + "/eglib/gunicode-win32.c");
-			reusableNativePrograms.MonoRuntimeDebugger.Sources.Add(ForMyPlatform, base.MonoSourcesDirectory + "/utils/mono-os-wait-win32.c");
+			reusableNativePrograms.MonoEgLibRuntimeDebugger.Sources.Add(ForMyPlatform, MonoSourcesDirectory + "/eglib/gunicode-win32.c");
+			reusableNativePrograms.MonoRuntimeDebugger.Sources.Add(ForMyPlatform, MonoSourcesDirectory + "/utils/mono-os-wait-win32.c");
 			// Concat appends four more suppressed warnings to the policies the program already
 			// has, so earlier policies are kept.
-			reusableNativePrograms.MonoRuntimeDebugger.CompilerSettingsForMsvc().Add(ForMyPlatform, (MsvcCompilerSettings s) => s.WithWarningPolicies(s.WarningPolicies.Concat(new WarningAndPolicy[4]
+			reusableNativePrograms.MonoRuntimeDebugger.CompilerSettingsForMsvc().Add(ForMyPlatform, (MsvcCompilerSettings s) => s.WithWarningPolicies(s.WarningPolicies.Concat(new WarningAndPolicy[]
 			{
 				new WarningAndPolicy("4244", WarningPolicy.DoNotPrintAndDoNotMakeError),
 				new WarningAndPolicy("4267", WarningPolicy.DoNotPrintAndDoNotMakeError),
@@ -102,7 +101,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 			reusableNativePrograms.TinyLibIL2CPP.Defines.Add(ForMyPlatform, (CompilationRequestConfiguration config) => config.CompilationSettings.IsNotWindowsDll, "LIBIL2CPP_IS_IN_EXECUTABLE=1");
 			reusableNativePrograms.BigLibIL2CPP.Defines.Add(ForMyPlatform, "NOMINMAX");
 			reusableNativePrograms.BigLibIL2CPP.Libraries.Add(ForMyPlatform, (CompilationRequestConfiguration config) => config.CompilationSettings.IsNotWindowsDll, LackeyLibrary);
-			NativeProgram[] programs = new NativeProgram[2]
+			NativeProgram[] programs = new NativeProgram[]
 			{
 				reusableNativePrograms.BigLibIL2CPP,
 				reusableNativePrograms.TinyLibIL2CPP
@@ -118,7 +117,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 		{
 			// Computed for each configuration from its toolchain, so the casts throw
 			// InvalidCastException if that SDK is not a WindowsSdk that is also a VisualStudioSdk.
-			program.Defines.Add(ForMyPlatform, (CompilationRequestConfiguration c) => new string[1] { $"WINDOWS_SDK_BUILD_VERSION={((VisualStudioSdk)((WindowsSdk)c.ToolChain.Sdk)).SdkBuildVersion}" });
+			program.Defines.Add(ForMyPlatform, (CompilationRequestConfiguration c) => new string[] { $"WINDOWS_SDK_BUILD_VERSION={((VisualStudioSdk)((WindowsSdk)c.ToolChain.Sdk)).SdkBuildVersion}" });
 			program.CompilerSettingsForMsvc().Add(ForMyPlatform, (MsvcCompilerSettings c) => c.WithDebugInformationFormat(DebugInformationFormat.None).WithCompilerRuntimeLibrary(CompilerRuntimeLibrary.MultiThreadedDLL).WithExceptionSettings(ExceptionSettings.UnwindObjectDestructors, enabled: true)
 				.WithUnicode()
 				.WithWarningPolicies(WarningPolicies)
@@ -140,8 +139,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 			{
 				// Keeps uuid.lib out of the default libraries and silences two linker warnings.
 				l = l.WithNoDefaultLibs("uuid.lib");
-				string[] flags = new string[2] { "/IGNORE:4104", "/IGNORE:4206" };
-				return l.WithCustomFlags_workaround(flags);
+				return l.WithCustomFlags_workaround("/IGNORE:4104", "/IGNORE:4206");
 			});
 			// /WX turns linker warnings into errors, matching the compile step when
 			// TreatWarningsAsErrors is set.
@@ -165,10 +163,10 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 			// Each library variant adds two headers: the C++ header for .cpp files and the C
 			// header for the other source files. The IfBigLibIl2Cpp and IfTinyLibIl2Cpp conditions
 			// decide which pair applies.
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfBigLibIl2Cpp, base.BigLibIl2CppDir + "/pch/pch-c.h", fileC);
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfBigLibIl2Cpp, base.BigLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfTinyLibIl2Cpp, base.TinyLibIl2CppDir + "/pch/pch-c.h", fileC);
-			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, PlatformBuildLogic.IfTinyLibIl2Cpp, base.TinyLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfBigLibIl2Cpp, BigLibIl2CppDir + "/pch/pch-c.h", fileC);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfBigLibIl2Cpp, BigLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfTinyLibIl2Cpp, TinyLibIl2CppDir + "/pch/pch-c.h", fileC);
+			generatedCodeProgram.PerFilePchs.Add(ForMyPlatform, IfTinyLibIl2Cpp, TinyLibIl2CppDir + "/pch/pch-cpp.hpp", fileCpp);
 		}
 
 		public override ToolChain UserAvailableToolchainFor(Architecture architecture)
@@ -238,7 +236,7 @@ namespace Unity.IL2CPP.Bee.BuildLogic.WindowsDesktop
 		{
 			// Ignores config and returns the baselib DLL together with its import library for
 			// linking.
-			return new PrecompiledLibrary[2]
+			return new PrecompiledLibrary[]
 			{
 				new MsvcDynamicLibrary(baseLibDir + "/baselib.dll"),
 				new StaticLibrary(baseLibDir + "/baselib.dll.lib")
