@@ -80,20 +80,20 @@ namespace Unity.Android.Gradle
             {
                 // Example: "include 'unityLibrary'" leaves "'unityLibrary'", which the quote test
                 // below trims to unityLibrary.
-                var contentLicence = content.Substring(KtsPattern.Length, content.Length - KtsPattern.Length);
+                var includedName = content.Substring(KtsPattern.Length, content.Length - KtsPattern.Length);
 
-                if (contentLicence.StartsWith('\'') && contentLicence.EndsWith('\''))
+                if (includedName.StartsWith('\'') && includedName.EndsWith('\''))
                 {
                     // Trim removes every leading and trailing quote character, not just one pair.
-                    contentLicence = contentLicence.Trim('\'');
-                    m_IncludeList.AddPluginByName(contentLicence);
+                    includedName = includedName.Trim('\'');
+                    m_IncludeList.AddPluginByName(includedName);
                     return m_IncludeList;
                 }
 
-                if (contentLicence.StartsWith('\"') && contentLicence.EndsWith('\"'))
+                if (includedName.StartsWith('\"') && includedName.EndsWith('\"'))
                 {
-                    contentLicence = contentLicence.Trim('\"');
-                    m_IncludeList.AddPluginByName(contentLicence);
+                    includedName = includedName.Trim('\"');
+                    m_IncludeList.AddPluginByName(includedName);
                     return m_IncludeList;
                 }
             }

@@ -438,7 +438,7 @@ namespace Unity.Android.Types
         /// </summary>
         public static AndroidTargetDeviceType GetTargetDeviceType(AndroidArchitecture architecture)
         {
-            AndroidTargetDeviceType device = System.Linq.Enumerable.FirstOrDefault(All, d => d.TargetArchitecture == architecture);
+            AndroidTargetDeviceType device = All.FirstOrDefault(d => d.TargetArchitecture == architecture);
 
             if (device == null)
                 throw new Exception(string.Format("Could resolve device descriptor for '{0}' architecture", architecture));
@@ -457,11 +457,11 @@ namespace Unity.Android.Types
         {
             List<AndroidTargetDeviceType> types = new List<AndroidTargetDeviceType>();
 
-            var indivisualArchitectures = Enum.GetValues(typeof(AndroidArchitecture))
+            var individualArchitectures = Enum.GetValues(typeof(AndroidArchitecture))
                 .Cast<AndroidArchitecture>()
                 .Where(architecture => architecture != AndroidArchitecture.None && architecture != AndroidArchitecture.All);
 
-            foreach (AndroidArchitecture architecture in indivisualArchitectures)
+            foreach (AndroidArchitecture architecture in individualArchitectures)
             {
                 if ((targetArchitectures & architecture) == 0)
                     continue;

@@ -8,7 +8,7 @@ namespace UnityEditor.Android
 {
     class PlayerSettingsAndroidDefaultTextureCompressionHandler : PlayerSettingsDefaultTextureCompressionHandler
     {
-        const string k_AndroidtKey = "Android";
+        const string k_AndroidKey = "Android";
         const string k_DXTC_RGTC_NAME = "DXT + RGTC(BC4, BC5)";
 
         public PlayerSettingsAndroidDefaultTextureCompressionHandler()
@@ -23,7 +23,7 @@ namespace UnityEditor.Android
         {
         }
 
-        protected override string PlatformName => k_AndroidtKey;
+        protected override string PlatformName => k_AndroidKey;
 
         protected override TextureCompressionFormat[] CurrentPlatformGlobalEditorTextureFormat
         {

@@ -103,17 +103,17 @@ namespace UnityEditor.Android
             var cachedProxies = AndroidExtensionData.Proxies.ToArray();
             AndroidExtensionData.Proxies.Clear();
             var devices = new System.Collections.Generic.List<DevDevice>();
-            foreach (var x in targets)
+            foreach (var target in targets)
             {
-                var adb = new AndroidDeviceInfo(ctx.ADB, x.id.id);
-                var brand = AndroidDeviceInfoHelper.GetBrandDisplayName(adb);
-                var model = AndroidDeviceInfoHelper.GetModelDisplayName(adb);
+                var deviceInfo = new AndroidDeviceInfo(ctx.ADB, target.id.id);
+                var brand = AndroidDeviceInfoHelper.GetBrandDisplayName(deviceInfo);
+                var model = AndroidDeviceInfoHelper.GetModelDisplayName(deviceInfo);
                 // For example, this produces "AndroidPlayer(Brand_Model@ADB:serial)" from the
                 // display names and the ADB device id.
-                var connectionString = "AndroidPlayer(" + brand + "_" + model + "@ADB:" + adb.Device.Id + ")";
+                var connectionString = "AndroidPlayer(" + brand + "_" + model + "@ADB:" + deviceInfo.Device.Id + ")";
 
                 var device = new DevDevice(
-                        x.id.id,
+                        target.id.id,
                         connectionString,
                         targetName, targetName,
                         DevDeviceState.Connected,
@@ -136,12 +136,12 @@ namespace UnityEditor.Android
                         uint playerPort = uint.Parse(ProfilerDriver.directConnectionPort);
                         string p_local = "tcp:" + (playerPort - 1);
                         string p_remote = "tcp:" + playerPort;
-                        adb.Device.Reverse(p_local, p_remote);
+                        deviceInfo.Device.Reverse(p_local, p_remote);
                         AndroidExtensionData.Proxies.Add(new AndroidDeviceProxy(device.id));
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
-                        Debug.LogWarningFormat("Connection to Android device failed: {0}", ex2.Message);
+                        Debug.LogWarningFormat("Connection to Android device failed: {0}", ex.Message);
                     } // We won't add the proxy, so this device will be non-responsive to this Editor.
                 }
                 // The device is listed even when forwarding failed; CreateDevice then throws for

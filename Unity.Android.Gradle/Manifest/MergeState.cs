@@ -98,7 +98,7 @@ namespace Unity.Android.Gradle.Manifest
             // state's lists adds only the clone's new entries.
             m_Log.AddRange(mergeState.Log.Where(l => !m_Log.Contains(l)));
             m_Conflicts.AddRange(mergeState.m_Conflicts.Where(l => !m_Conflicts.Contains(l)));
-            mergeState.m_Conflicts.ForEach(c => m_Conflicts.First(cc => (object)cc == (object)c).Conflict = c.Conflict);
+            mergeState.m_Conflicts.ForEach(c => m_Conflicts.First(cc => cc == c).Conflict = c.Conflict);
         }
 
         internal void Add(MergeStateInfo info, string elementName, bool resolveConflicts, bool checkElementOnly)
